@@ -17,10 +17,12 @@ new Thread(() =>
     lines.Enqueue("/quit");
 }) { IsBackground = true }.Start();
 
-Scene.Build();
+int port = args.Length > 0 ? int.Parse(args[0]) : 8765;
+using WordPositionService service = new WordPositionService(port);
+Scene.Build($"http://127.0.0.1:{port}/position");
 Stopwatch clock = Stopwatch.StartNew();
 double last = 0;
-float resume = 0;
+float resume = 1;  // 入室して録音が始まってから行を受け取る
 KeyCode[] held = { };
 while (true)
 {

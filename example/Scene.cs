@@ -10,12 +10,12 @@ using UnityEngine.UI;
 
 public static class Scene
 {
-    public static void Build()
+    public static void Build(string serverUrl)
     {
         Engine.Reset();
         PhotonNetwork.Reset();
         PhotonNetwork.Prefabs["InfoBoard"] = BuildInfoBoard;
-        PhotonNetwork.Prefabs["PlayerNode"] = BuildPlayerNode;
+        PhotonNetwork.Prefabs["PlayerNode"] = () => BuildPlayerNode(serverUrl);
 
         GameObject camera = new GameObject("Main Camera");
         camera.transform.position = new Vector3(0, 10, -40);
@@ -47,12 +47,13 @@ public static class Scene
         GameObject board = Prefab("InfoBoard", null);
         board.AddComponent<PhotonView>();
         InfoBoardController controller = board.AddComponent<InfoBoardController>();
-        controller.label = board.AddComponent<TextMeshProUGUI>();
-        controller.rText = board.AddComponent<TextMeshProUGUI>();
-        controller.thetaText = board.AddComponent<TextMeshProUGUI>();
-        controller.xText = board.AddComponent<TextMeshProUGUI>();
-        controller.yText = board.AddComponent<TextMeshProUGUI>();
-        controller.textText = board.AddComponent<TextMeshProUGUI>();
+        TextMeshProUGUI Text() => board.AddComponent<TextMeshProUGUI>();
+        controller.label = Text();
+        controller.rText = Text();
+        controller.thetaText = Text();
+        controller.xText = Text();
+        controller.yText = Text();
+        controller.textText = Text();
         controller.image = board.AddComponent<Image>();
         GameObject button = Prefab("Button", board.transform);
         button.AddComponent<PhotonView>();
@@ -61,7 +62,7 @@ public static class Scene
         return board;
     }
 
-    private static GameObject BuildPlayerNode()
+    private static GameObject BuildPlayerNode(string serverUrl)
     {
         GameObject node = Prefab("PlayerNode", null);
         node.AddComponent<PhotonView>();
@@ -73,7 +74,9 @@ public static class Scene
         audio.recorder = node.AddComponent<Recorder>();
         audio.audioSource = node.AddComponent<AudioSource>();
         node.AddComponent<SpeechRecorder>();
-        node.AddComponent<WordSender>().playerNodeController = controller;
+        WordSender sender = node.AddComponent<WordSender>();
+        sender.playerNodeController = controller;
+        sender.serverUrl = serverUrl;
         for (int i = 0; i < 10; i++)
         {
             GameObject edge = Prefab("Edge_" + i, node.transform);
@@ -116,15 +119,15 @@ public static class Scene
     public static void Show()
     {
         Transform camera = GameObject.Find("Main Camera").transform;
-        Console.WriteLine($"Main Camera position {camera.position} rotation {camera.rotation}");
+        Console.WriteLine($"Main Camera {camera.position} rotation {camera.rotation}");
         foreach (PlayerNodeController node in UnityEngine.Object.FindObjectsOfType<PlayerNodeController>())
         {
             PlayerNodeAudioController audio = node.GetComponent<PlayerNodeAudioController>();
-            Console.WriteLine($"{node.name} position {node.transform.position} color {node.GetComponent<Renderer>().material.color} volume {audio.audioSource.volume} speaker {audio.speaker.enabled} recorder {audio.recorder.enabled}");
+            Console.WriteLine($"{node.name} {node.transform.position} color {node.GetComponent<Renderer>().material.color} volume {audio.audioSource.volume} speaker {audio.speaker.enabled} recorder {audio.recorder.enabled}");
             for (int i = 0; i < node.transform.childCount; i++)
             {
                 LineRenderer line = node.transform.GetChild(i).GetComponent<LineRenderer>();
-                if (line != null && line.startWidth > 0) Console.WriteLine($"  edge {node.name} -> PlayerNode_{i} width {line.startWidth} from {line.GetPosition(0)} to {line.GetPosition(1)}");
+                if (line != null && line.startWidth > 0) Console.WriteLine($"  edge to PlayerNode_{i} width {line.startWidth} {line.GetPosition(0)} - {line.GetPosition(1)}");
             }
         }
         Transform infoArea = GameObject.Find("InfoArea").transform;
@@ -132,9 +135,9 @@ public static class Scene
         {
             InfoBoardController board = infoArea.GetChild(i).GetComponent<InfoBoardController>();
             GameObject button = board.transform.GetChild(0).gameObject;
-            Console.WriteLine($"{board.name} active {board.gameObject.activeSelf} x {board.transform.localPosition.x} label {board.label.text} r {board.rText.text} theta {board.thetaText.text} x {board.xText.text} y {board.yText.text} color {board.image.color} text \"{board.textText.text}\" button {button.GetComponent<TextMeshProUGUI>().text} shown {button.activeSelf}");
+            Console.WriteLine($"{board.name} active {board.gameObject.activeSelf} at {board.transform.localPosition.x} label {board.label.text} r {board.rText.text} theta {board.thetaText.text} x {board.xText.text} y {board.yText.text} color {board.image.color} text \"{board.textText.text}\" button {button.GetComponent<TextMeshProUGUI>().text} shown {button.activeSelf}");
         }
         foreach (AngleHueColorizer marker in UnityEngine.Object.FindObjectsOfType<AngleHueColorizer>())
-            Console.WriteLine($"{marker.name} position {marker.transform.position} color {marker.GetComponent<Renderer>().material.color}");
+            Console.WriteLine($"{marker.name} {marker.transform.position} color {marker.GetComponent<Renderer>().material.color}");
     }
 }

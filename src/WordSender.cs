@@ -28,7 +28,7 @@ public class WordResponse
 
 public class WordSender : MonoBehaviourPunCallbacks
 {
-    string serverUrl = "https://word-position-server.example/position";
+    public string serverUrl = "https://word-position-server.example/position";
 
     private Coroutine sendingCoroutine;
 

@@ -29,7 +29,7 @@ namespace UnityEngine.Networking
 
         private static readonly HttpClient client = new HttpClient();
         private readonly HttpRequestMessage message;
-        private readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
+        private readonly List<(string name, string value)> headers = new List<(string, string)>();
         public UploadHandlerRaw uploadHandler;
         public DownloadHandlerBuffer downloadHandler;
         public Result result { get; private set; }
@@ -40,15 +40,15 @@ namespace UnityEngine.Networking
             message = new HttpRequestMessage(new HttpMethod(method), url);
         }
 
-        public void SetRequestHeader(string name, string value) => headers.Add(new KeyValuePair<string, string>(name, value));
+        public void SetRequestHeader(string name, string value) => headers.Add((name, value));
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Send() };
 
         private async Task Send()
         {
             if (uploadHandler != null) message.Content = new ByteArrayContent(uploadHandler.data);
-            foreach (KeyValuePair<string, string> header in headers)
-                if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value)) message.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            foreach ((string name, string value) in headers)
+                if (!message.Headers.TryAddWithoutValidation(name, value)) message.Content?.Headers.TryAddWithoutValidation(name, value);
             try
             {
                 HttpResponseMessage response = await client.SendAsync(message);

@@ -7,24 +7,36 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// 例の宿主のシーンとプレハブで、一つずつ新しいシーンとルームから
+// example/ のシーンとプレハブで、一つずつ新しいシーンから
 public class JobTests
 {
-    private readonly StringWriter errors = new StringWriter();
+    private const int Port = 18765;
+    private readonly StringWriter log = new StringWriter();
 
     public JobTests()
     {
         Parameter.word = new string[6];
         Parameter.masterPosition = new Vector3[10];
         Parameter.voiceConnection = new bool[10, 10];
-        Console.SetError(errors);
-        Scene.Build();
+        Console.SetOut(log);
+        Console.SetError(log);
+        Scene.Build($"http://127.0.0.1:{Port}/position");
     }
 
     private static void Run(float seconds)
     {
         for (int i = 0; i < Math.Round(seconds / 0.05f); i++)
             Engine.Step(0.05f);
+    }
+
+    private static void Until(Func<bool> condition)
+    {
+        DateTime end = DateTime.Now.AddSeconds(30);
+        while (!condition())
+        {
+            Assert.True(DateTime.Now < end);
+            Engine.Step(0.05f);
+        }
     }
 
     private static GameObject Button(int actorNumber) => GameObject.Find("InfoBoard_" + actorNumber).transform.GetChild(0).gameObject;
@@ -146,5 +158,42 @@ public class JobTests
         Assert.Equal(0.75f, color.r, 3);
         Assert.Equal(1f, color.g, 3);
         Assert.Equal(0.5f, color.b, 3);
+    }
+
+    [Fact]
+    public void SentenceMovesNodeToMappedPlace()
+    {
+        using WordPositionService service = new WordPositionService(Port);
+        Run(0.2f);
+        DictationRecognizer.Hear("今日はいい天気ですね");
+        Run(Parameter.recordInterval);
+        Until(() => Parameter.masterPosition[1] != Parameter.masterPosition[2]);
+        Run(Scene.Node(1).moveDuration + 0.1f);
+        Vector3 place = (Parameter.masterPosition[1] - Parameter.masterPosition[0]) * Parameter.positionScale;
+        float r = new Vector2(place.x, place.z).magnitude, theta = Mathf.Atan2(place.z, place.x);
+        if (theta < 0) theta += 2 * Mathf.PI;
+        Assert.Equal(place, Scene.Node(1).transform.position);
+        Assert.Equal(Color.HSVToRGB(theta / (2 * Mathf.PI), Mathf.Clamp01(r / 10), 1), Scene.Node(1).GetComponent<Renderer>().material.color);
+        InfoBoardController board = GameObject.Find("InfoBoard_1").GetComponent<InfoBoardController>();
+        Assert.Equal($"{r:F2} {theta:F2} {place.x:F2} {place.z:F2}", $"{board.rText.text} {board.thetaText.text} {board.xText.text} {board.yText.text}");
+        Assert.EndsWith("今日はいい天気ですね。。", board.textText.text);
+    }
+
+    [Fact]
+    public void FailedRequestLeavesPlacesAlone()
+    {
+        Until(() => log.ToString().Contains("サーバー送信失敗"));
+        Assert.All(Parameter.masterPosition, p => Assert.Equal(Vector3.zero, p));
+        Assert.Equal(new Vector3(10, 0, 10), Scene.Node(1).transform.position);
+    }
+
+    [Fact]
+    public void NewMasterStartsSending()
+    {
+        PhotonNetwork.AddPlayer();
+        Run(1);
+        Assert.DoesNotContain("サーバー送信開始", log.ToString());
+        PhotonNetwork.SetMasterClient(PhotonNetwork.LocalPlayer);
+        Assert.Contains("サーバー送信開始", log.ToString());
     }
 }
