@@ -27,7 +27,7 @@ public class PlayerNodeController : MonoBehaviourPun
 
     void Start()
     {
-        this.name = "Player_" + playerID.ToString();
+        this.name = "PlayerNode_" + playerID.ToString();
 
         if (textDisplay != null)
         {

@@ -48,7 +48,7 @@ public class JobTests
         GameObject board = GameObject.Find("InfoBoard_1");
         Assert.Equal("InfoArea", board.transform.parent.name);
         Assert.Equal("1", board.GetComponent<InfoBoardController>().label.text);
-        Assert.Equal(new Vector3(10, 0, 10), Scene.Node(1).transform.position);
+        Assert.Equal(new Vector3(10, 0, 10), GameObject.Find("PlayerNode_1").transform.position);
     }
 
     [Fact]
@@ -195,5 +195,26 @@ public class JobTests
         Assert.DoesNotContain("サーバー送信開始", log.ToString());
         PhotonNetwork.SetMasterClient(PhotonNetwork.LocalPlayer);
         Assert.Contains("サーバー送信開始", log.ToString());
+    }
+
+    [Fact]
+    public void EdgeFollowsVoiceLink()
+    {
+        Run(0.2f);
+        Scene.Join();
+        Run(0.2f);
+        Transform node = GameObject.Find("PlayerNode_1").transform, other = GameObject.Find("PlayerNode_2").transform;
+        LineRenderer edge = node.GetChild(2).GetComponent<LineRenderer>();
+        Scene.Click(2);
+        Run(0.1f);
+        Assert.Equal(Parameter.edgeWidth, edge.startWidth);
+        Assert.Equal(Parameter.edgeWidth, edge.endWidth);
+        Assert.Equal(node.position, edge.GetPosition(0));
+        other.position = new Vector3(1, 2, 3);
+        Run(0.1f);
+        Assert.Equal(other.position, edge.GetPosition(1));
+        Scene.Click(2);
+        Run(0.1f);
+        Assert.Equal(0, edge.startWidth);
     }
 }
