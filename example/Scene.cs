@@ -96,12 +96,11 @@ public static class Scene
         return UnityEngine.Object.FindObjectsOfType<PlayerNodeController>().First(n => n.photonView.OwnerActorNr == actorNumber);
     }
 
-    public static Player Join()
+    public static void Join()
     {
         Player player = PhotonNetwork.AddPlayer();
         PhotonNetwork.InstantiateAs(player, "InfoBoard", Vector3.zero, Quaternion.identity);
         PhotonNetwork.InstantiateAs(player, "PlayerNode", Vector3.zero, Quaternion.identity);
-        return player;
     }
 
     public static void Say(int actorNumber, string text)
