@@ -26,6 +26,8 @@ public class EdgeController : MonoBehaviour
 
     void Update()
     {
+        if (senderID >= Parameter.voiceConnection.GetLength(0)) return;
+
         // ノード間接続切り替え時の処理
         if (prevVoiceConnection != Parameter.voiceConnection[senderID,recieverID])
         {

@@ -28,6 +28,8 @@ public class InfoBoardAudioController : MonoBehaviourPun
 
     public void OnClick()
     {
+        if (Mathf.Max(localPlayerID, ownerPlayerID) >= Parameter.voiceConnection.GetLength(0)) return;
+
         photonView.RPC("UpdateVoiceConnectionStatus", RpcTarget.AllBuffered, localPlayerID, ownerPlayerID);
         isOn = !isOn;
 

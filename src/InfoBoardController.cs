@@ -74,6 +74,8 @@ public class InfoBoardController : MonoBehaviourPunCallbacks
 
     private void RepositionAllChildren()
     {
+        if (infoArea == null) return;
+
         int childCount = infoArea.childCount;
         float areaWidth = infoAreaRect.rect.width;
         float spacing = areaWidth / (childCount+1);

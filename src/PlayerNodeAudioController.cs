@@ -45,7 +45,7 @@ public class PlayerNodeAudioController : MonoBehaviourPun
     void Update()
     {
         // 音声接続状態に応じて音量調整
-        if (Parameter.voiceConnection[ownerPlayerID,localPlayerID])
+        if (Mathf.Max(ownerPlayerID, localPlayerID) < Parameter.voiceConnection.GetLength(0) && Parameter.voiceConnection[ownerPlayerID,localPlayerID])
         {
             audioSource.volume = 1f;
         }

@@ -54,6 +54,8 @@ public class PlayerNodeController : MonoBehaviourPun
     /// </summary>
     public void ManualUpdatePosition()
     {
+        if (this.playerID >= Parameter.masterPosition.Length) return;
+
         Vector3 centerParam = Parameter.masterPosition[0];
         Vector3 param = Parameter.masterPosition[this.playerID];
 

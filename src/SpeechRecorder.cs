@@ -92,7 +92,7 @@ public class SpeechRecorder : MonoBehaviourPun
             sendSentence += Parameter.word[i] + "。";
         }
 
-        if (PhotonNetwork.IsMasterClient)
+        if (PhotonNetwork.IsMasterClient && playerID < Parameter.masterSentence.Length)
         {
             Parameter.masterSentence[playerID] = sendSentence;
             Debug.Log($"👑 MasterClientとしてmasterSentenceを更新: ID={playerID} → {sendSentence}");
@@ -109,7 +109,7 @@ public class SpeechRecorder : MonoBehaviourPun
     [PunRPC]
     void AssignSentence(int senderID, string receivedSentence)
     {
-        if (!PhotonNetwork.IsMasterClient) return;
+        if (!PhotonNetwork.IsMasterClient || senderID >= Parameter.masterSentence.Length) return;
 
         Parameter.masterSentence[senderID] = receivedSentence;
         Debug.Log($"📥 RPC受信: senderID = {senderID}, sentence = {receivedSentence}");

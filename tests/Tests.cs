@@ -79,6 +79,7 @@ public class JobTests
         Scene.Join();
         Scene.Join();
         Run(0.2f);
+        Assert.DoesNotContain("Exception", log.ToString());
         Transform area = GameObject.Find("InfoArea").transform;
         Assert.Equal(3, area.childCount);
         for (int i = 0; i < 3; i++)
@@ -127,6 +128,13 @@ public class JobTests
         Run(0.1f);
         Assert.Equal(1f, other.audioSource.volume);
         Assert.Equal(0f, own.audioSource.volume);
+        for (int i = 3; i <= 10; i++)
+            Scene.Join();
+        Run(0.1f);
+        Scene.Click(10);
+        Scene.Say(10, "こんにちは");
+        Scene.Node(10).ManualUpdatePosition();
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
