@@ -36,8 +36,7 @@ public class PlayerNodeController : MonoBehaviourPun
 
         // 初期位置をSceneに出力
         // 2行オーバーフローを防ぐためにPhoton側ではなくClient側で初期位置設定する（PositionSmoothing）
-        int b = (playerID-1) % 4;
-        Vector3 startPosition = GetStartPosition(b);
+        Vector3 startPosition = GetStartPosition((playerID-1) % 4);
         this.transform.position = startPosition;
         lastPosition = startPosition;
 
