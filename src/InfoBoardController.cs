@@ -86,7 +86,7 @@ public class InfoBoardController : MonoBehaviourPunCallbacks
             Vector3 localPos = child.localPosition;
 
             localPos.x = spacing * (i+1) - (areaWidth / 2f);
-            child.localPosition = new Vector3(localPos.x, localPos.y, localPos.z);
+            child.localPosition = localPos;
         }
 
         if (PhotonNetwork.IsMasterClient)
